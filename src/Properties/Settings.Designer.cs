@@ -1,0 +1,20 @@
+using System.CodeDom.Compiler;
+using System.Configuration;
+using System.Runtime.CompilerServices;
+
+namespace Bullet.Properties
+{
+   [CompilerGenerated()]
+   [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
+   internal sealed partial class Settings : ApplicationSettingsBase
+   {
+      private static Settings defaultInstance = ((Settings) (ApplicationSettingsBase.Synchronized(new Settings())));
+      public static Settings Default
+      {
+         get
+         {
+            return defaultInstance;
+         }
+      }
+   }
+}
