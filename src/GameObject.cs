@@ -104,7 +104,9 @@ namespace Bullet
             {
                 GL.PushMatrix();
                 Matrix m = child.LocalTransform;
+                Scene.PushMatrix(ref m);
                 child.Draw();
+                Scene.PopMatrix();
                 GL.PopMatrix();
             }
         }

@@ -33,6 +33,8 @@ namespace Bullet
         {
             Settings.Width = width;
             Settings.Height = height;
+            Settings.OrthoWidth = width;
+            Settings.OrthoHeight = height;
             Calc.Init();
             Camera.Init();
 
@@ -112,6 +114,9 @@ namespace Bullet
             for (int i = 0; i < scenes.Count; i++)
                 if (scenes[i] != null)
                     scenes[i].Load();
+            // GL.End turns Debian's OpenTK error checking back on, and would report what loading
+            // left behind.
+            while (GL.GetError() != ErrorCode.NoError) { }
 
             Loading = false;
         }

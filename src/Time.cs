@@ -70,6 +70,15 @@ namespace Bullet
       // moves faster than one 60 fps frame.
       long delta = Now - swLast;
       double seconds = (double)delta / System.Diagnostics.Stopwatch.Frequency;
+      // FPS counts the frames of each second of real, uncapped time.
+      fpsCount++;
+      elapsedSeconds += seconds;
+      if (elapsedSeconds >= 1)
+      {
+        FPS = fpsCount;
+        fpsCount = 0;
+        elapsedSeconds = 0;
+      }
       if (seconds >= 1.0 / 60)
         seconds = 1.0 / 60;
       dDelta = seconds;

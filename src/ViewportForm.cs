@@ -84,7 +84,7 @@ namespace Bullet
 			Input.Set(e.KeyCode, true);
 		}
 
-		void glControl_KeyPress (object sender, KeyPressEventArgs e)
+		void glControl_KeyPress (object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
 			string keyChar = e.KeyChar.ToString();
 			

@@ -25,10 +25,8 @@ namespace Bullet.gfx
 			verts[1] = new Vector(0, height, 0);
 			for(int i = 1; i < segments + 1; i++)
 			{
-				// Integer division: 360 / segments truncates, so a count that does not divide 360
-				// leaves a gap. For example, 7 segments step 51 degrees and end at 357. Zero
-				// segments throws.
-				OpenTK.Vector3 v = OpenTK.Vector3.TransformNormal(OpenTK.Vector3.UnitZ, OpenTK.Matrix4.CreateRotationY((360 / segments * i) * 0.0174532925f)) * radius;
+				// Float division, so the last rim point lands on 360 degrees for any count.
+				OpenTK.Vector3 v = OpenTK.Vector3.TransformNormal(OpenTK.Vector3.UnitZ, OpenTK.Matrix4.CreateRotationY((360f / segments * i) * 0.0174532925f)) * radius;
 				verts[i] = new Vector(v.X, v.Y, v.Z);
 			}
 

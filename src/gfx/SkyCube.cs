@@ -36,8 +36,9 @@ namespace Bullet.gfx
             verts[7] = new Vector(-0.5f, -0.5f, -0.5f);
             verts = Calc.MergeVectors(verts, Vector.One * 2);
             // Each 256x256 pass samples one face of the unit noise cube: z=1, x=0, y=1, x=1, z=0,
-            // then y=0. Dividing by s-1 makes the edge pixels land exactly on 0 and 1, so adjacent
-            // faces share border samples.
+            // then y=0, and is uploaded as the front, right, top, left, back and bottom face
+            // before the next pass reuses the bitmap. Dividing by s-1 makes the edge pixels land
+            // exactly on 0 and 1, so adjacent faces share border samples.
             int s = 256;
             Bitmap image = new Bitmap(s, s);
             Perlin perlin = new Perlin(12, 16, 0.8f, 6);
@@ -50,6 +51,7 @@ namespace Bullet.gfx
                     n = Clamp(0, 1, perlin.Get((float)x / (s - 1), 1-(float)y / (s - 1), 1)); int a = (int)(n * 255);
                     image.SetPixel(x, y, Color.FromArgb(a, a, a, a));
                 }
+            front = Texture.Load(image).Id;
 
             // This is written after the first face only, and the later passes reuse the same
             // bitmap.
@@ -60,18 +62,21 @@ namespace Bullet.gfx
                     n = Clamp(0, 1, perlin.Get(0, 1-(float)y / (s - 1), (float)x / (s - 1))); int a = (int)(n * 255);
                     image.SetPixel(x, y, Color.FromArgb(a, a, a, a));
                 }
+            right = Texture.Load(image).Id;
             for (int y = 0; y < s; y++)
                 for (int x = 0; x < s; x++)
                 {
                     n = Clamp(0, 1, perlin.Get((float)x / (s - 1), 1, 1-(float)y / (s - 1))); int a = (int)(n * 255);
                     image.SetPixel(x, y, Color.FromArgb(a, a, a, a));
                 }
+            top = Texture.Load(image).Id;
             for (int y = 0; y < s; y++)
                 for (int x = 0; x < s; x++)
                 {
                     n = Clamp(0, 1, perlin.Get(1, 1-(float)y / (s - 1), 1-(float)x / (s - 1))); int a = (int)(n * 255);
                     image.SetPixel(x, y, Color.FromArgb(a, a, a, a));
                 }
+            left = Texture.Load(image).Id;
 
             for (int y = 0; y < s; y++)
                 for (int x = 0; x < s; x++)
@@ -79,6 +84,7 @@ namespace Bullet.gfx
                     n = Clamp(0, 1, perlin.Get(1-(float)x / (s - 1), 1-(float)y / (s - 1), 0)); int a = (int)(n * 255);
                     image.SetPixel(x, y, Color.FromArgb(a, a, a, a));
                 }
+            back = Texture.Load(image).Id;
 
             for (int y = 0; y < s; y++)
                 for (int x = 0; x < s; x++)
@@ -86,6 +92,7 @@ namespace Bullet.gfx
                     n = Clamp(0, 1, perlin.Get((float)x / (s - 1), 0, 1-(float)y / (s - 1))); int a = (int)(n * 255);
                     image.SetPixel(x, y, Color.FromArgb(a, a, a, a));
                 }
+            bottom = Texture.Load(image).Id;
             // Loading the sky also sets the camera's AutoPosition to 2 units along negative Z.
             OldGame.Camera.AutoPosition = Vector.UnitZ * -2;
 

@@ -14,11 +14,12 @@ namespace Bullet.gfx
 
 		/// <summary>
 		/// This calls the public base constructor, whose Load is the override below, and that runs
-		/// before TextureName is assigned, so TextureName is still null there.
+		/// before TextureName is assigned, so the named texture is loaded here once it is set.
 		/// </summary>
 		public TextureShader(string textureName)
 		{
 			TextureName = textureName;
+			texture = Texture.Load(TextureName);
 		}
 
 		public override void Load()

@@ -31,14 +31,10 @@ namespace Bullet.gfx
         {
             shader.Begin();
 
-            // Time.Total is truncated before scaling; at 2.7 seconds offset is 12, giving a byte
-            // offset of 12*3*2 = 72.
-            int offset = (int)Time.Total * 6;
-
             GL.BindBuffer(BufferTarget.ArrayBuffer, vertexBufferId);
             int vLoc = GL.GetAttribLocation(shader.program, "Vertex");
             GL.EnableVertexAttribArray(vLoc);
-            GL.VertexAttribPointer(vLoc, 3, VertexAttribPointerType.Float, false, 0, offset * 3 * 2);
+            GL.VertexAttribPointer(vLoc, 3, VertexAttribPointerType.Float, false, 0, 0);
             // Generate always creates a normal buffer, so this holds once GenBuffers has returned
             // a nonzero name.
             if (normalBufferId > 0)
@@ -49,8 +45,8 @@ namespace Bullet.gfx
                 GL.VertexAttribPointer(nLoc, 3, VertexAttribPointerType.Float, false, 0, 0);
             }
             GL.BindBuffer(BufferTarget.ElementArrayBuffer, indexBufferId);
-            // A fixed six indices, two triangles, are drawn whatever the stored length.
-            GL.DrawElements(BeginMode.Triangles, 6, DrawElementsType.UnsignedInt, 0);
+            // Every stored index is drawn, from the start of the buffers.
+            GL.DrawElements(BeginMode.Triangles, length, DrawElementsType.UnsignedInt, 0);
 
             shader.End();
         }

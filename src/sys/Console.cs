@@ -23,8 +23,10 @@ namespace Bullet.sys
             Vector2 pos = new Vector2(15, 50);
             foreach (string str in log)
             {
+                MonoFont.Add(pos, str);
                 pos.Y += MonoFont.Height;
             }
+            MonoFont.Draw();
 
         }
     }

@@ -11,7 +11,7 @@ namespace Bullet.sys
     {
         private static Dictionary<string, Texture> Textures = new Dictionary<string, Texture>();
 
-        private TextureTarget Target;
+        private TextureTarget Target = TextureTarget.Texture2D;
         public int Id { get; private set; }
 
         public Texture() { }
@@ -57,7 +57,7 @@ namespace Bullet.sys
         }
 
 
-        private static Texture Load(Bitmap bitmap)
+        internal static Texture Load(Bitmap bitmap)
         {
 
             int id = GL.GenTexture();

@@ -1,4 +1,5 @@
 using OpenTK;
+using Vector2 = Bullet.sys.Vector2;
 using Bullet.sys;
 using Bullet.gfx;
 using System.Xml.Serialization;

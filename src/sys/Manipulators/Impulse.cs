@@ -22,7 +22,7 @@ namespace Bullet.sys.Manipulators
                 else if (delta <= Attack + Sustain)
                     return Gain;
                 else
-                    return Math.Max(0,Gain * Release - (delta - Attack - Sustain) / Release);
+                    return Math.Max(0,Gain * (1 - (delta - Attack - Sustain) / Release));
                             //clamp the lower value to 0
             }
         }

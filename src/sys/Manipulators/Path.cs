@@ -63,7 +63,7 @@ namespace Bullet.sys.Manipulators
         /// </summary>
         public Vector GetPositionAt(float time)
         {
-            if ((int)time >= Count - 2)
+            if ((int)time > Count - 2)
                 time = Count - 2;
             Vector p = Nodes[(int)time + 1].Position - Nodes[(int)time].Position;
             
