@@ -12,7 +12,7 @@ build:
 
 # GL contexts and Mono's Windows Forms crash when tests run at once.
 test: build
-	cd $(TESTOUT) && xvfb-run -a -s "-screen 0 1024x768x24" mono $(RUNNER) Bullet.Tests.dll -parallel none -noshadow
+	cd $(TESTOUT) && xvfb-run -a -s "-screen 0 1024x768x24" mono $(RUNNER) Bullet.Tests.dll -parallel none -noshadow -appdomains denied
 
 # Needs a display: xvfb-run -a make run where there is none. ARGS=old starts OldGame.
 run:

@@ -1,34 +1,213 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 using System.Windows.Forms;
 using Bullet.sys;
+using Bullet.sys.Manipulators;
+using Bullet.ui;
 using Xunit;
 
 namespace Bullet.Tests
 {
+    /// <summary>
+    /// Records the calls the scene makes to it.
+    /// </summary>
+    class Probe : GameObject
+    {
+        public List<string> Calls = new List<string>();
+
+        public Probe(GameObject parent = null) : base(parent) { }
+
+        public int Count(string call) { return Calls.FindAll(c => c == call).Count; }
+
+        public override void Load() { Calls.Add("Load"); base.Load(); }
+        public override void Update() { Calls.Add("Update"); base.Update(); }
+        public override void DrawBackground() { Calls.Add("DrawBackground"); base.DrawBackground(); }
+        public override void Render() { Calls.Add("Render"); base.Render(); }
+        public override void Draw() { Calls.Add("Draw"); base.Draw(); }
+    }
+
     public class GameTests
     {
-        class Probe : GameObject
-        {
-            public int Loads, Updates, Renders, Draws;
-            public override void Load() { Loads++; base.Load(); }
-            public override void Update() { Updates++; base.Update(); }
-            public override void Render() { Renders++; base.Render(); }
-            public override void Draw() { Draws++; base.Draw(); }
-        }
-
         [Fact]
-        public void RunsTheSceneUntilF12ClosesTheWindow()
+        public void RunsTheSceneFrameByFrameUntilF12ClosesTheWindow()
         {
-            Probe probe = null;
-            Harness.Run(() => probe = new Probe(), n =>
+            Probe root = null, child = null, disabled = null;
+            Harness.Run(() =>
             {
-                if (n == 2)
+                root = new Probe();
+                disabled = new Probe { Enabled = false };
+            }, n =>
+            {
+                if (n == 0)
+                    child = new Probe(root);
+                if (n == 1)
                     Harness.Send("OnKeyDown", new KeyEventArgs(Keys.F12));
                 return n > 100;
             });
-            Assert.Equal(1, probe.Loads);
-            Assert.Equal(3, probe.Updates);
-            Assert.Equal(3, probe.Renders);
-            Assert.Equal(3, probe.Draws);
+
+            Assert.Equal(new[] { "Load", "Update", "DrawBackground", "Render", "Draw", "Update", "DrawBackground", "Render", "Draw" }, root.Calls);
+            // The child came after loading: the next draw loads it, and Update skips it until then.
+            Assert.Equal(new[] { "Load", "DrawBackground", "Render", "Draw" }, child.Calls);
+            Assert.Equal(new[] { "Load" }, disabled.Calls);
+        }
+
+        [Fact]
+        public void CameraProjectsWhatIsAheadToTheCentreAndMovesTowardIt()
+        {
+            Vector centre = Vector.Zero, ahead = new Vector(-5, 0, 5);
+            float before = 0, after = 0;
+            Ray ray = null;
+            Harness.Run(() => { }, n =>
+            {
+                Camera camera = Game.CurrentScene.Camera;
+                camera.Position = new Vector(0, 0, 5);
+                camera.Rotation = new Vector(0, 90, 0);
+                centre = Calc.Project(ahead, Matrix.Identity);
+                ray = Calc.ScreenToWorld(new Vector2(400, 300));
+                before = (ahead - camera.Position).Length;
+                camera.MoveForward();
+                after = (ahead - camera.Position).Length;
+                return true;
+            });
+
+            Assert.Equal(400, centre.X, 2);
+            Assert.Equal(300, centre.Y, 2);
+            Assert.True(after < before);
+            Assert.Equal(new Vector(0, 0, 5), ray.Origin);
+            Assert.Equal(1, System.Math.Abs(ray.Direction.X), 3);
+        }
+
+        [Fact]
+        public void DraggingTheGizmosXTipMovesItAlongX()
+        {
+            VectorEditor gizmo = null;
+            int x = 0, y = 0;
+            Harness.Run(() => gizmo = new VectorEditor(), n =>
+            {
+                if (n == 0)
+                {
+                    Vector tip = Calc.Project(Vector.UnitX, gizmo.Transform);
+                    x = (int)tip.X;
+                    y = (int)tip.Y;
+                    Harness.Mouse("OnMouseMove", MouseButtons.None, x, y);
+                }
+                if (n == 1)
+                    Harness.Mouse("OnMouseDown", MouseButtons.Left, x, y);
+                if (n == 2)
+                    Harness.Mouse("OnMouseMove", MouseButtons.Left, x + 40, y);
+                if (n == 3)
+                    Harness.Mouse("OnMouseUp", MouseButtons.Left, x + 40, y);
+                return n == 4;
+            });
+
+            Assert.True(gizmo.Position.X > 0.2f);
+            Assert.Equal(0, gizmo.Position.Y);
+            Assert.Equal(0, gizmo.Position.Z);
+        }
+
+        [Fact]
+        public void DraggingTheTitleBarMovesTheFrame()
+        {
+            Frame frame = null;
+            Harness.Run(() => frame = new Frame { Width = 200, Height = 100, Position = new Vector(100, 100, 0) }, n =>
+            {
+                if (n == 1)
+                    Harness.Mouse("OnMouseMove", MouseButtons.None, 150, 108);
+                if (n == 2)
+                    Harness.Mouse("OnMouseDown", MouseButtons.Left, 150, 108);
+                if (n == 3)
+                    Harness.Mouse("OnMouseMove", MouseButtons.Left, 180, 118);
+                if (n == 4)
+                    Harness.Mouse("OnMouseUp", MouseButtons.Left, 180, 118);
+                return n == 6;
+            });
+
+            Assert.Equal(new Vector(130, 110, 0), frame.Position);
+        }
+
+        [Fact]
+        public void ViewportFormFeedsInputForOneFrame()
+        {
+            var seen = new List<object[]>();
+            Harness.Run(() => { }, n =>
+            {
+                if (n == 0)
+                    Harness.Mouse("OnMouseMove", MouseButtons.None, 10, 20);
+                if (n == 1)
+                {
+                    Harness.Mouse("OnMouseMove", MouseButtons.None, 15, 22);
+                    Harness.Mouse("OnMouseDown", MouseButtons.Left, 15, 22);
+                    Harness.Mouse("OnMouseWheel", MouseButtons.None, 15, 22, 240);
+                    Harness.Send("OnKeyPress", new KeyPressEventArgs('a'));
+                }
+                if (n >= 2)
+                    seen.Add(new object[] { Input.Position, Input.Delta, Input.GetOnce(MouseButtons.Left), Input.Get(MouseButtons.Left), Input.Text, Input.Wheel });
+                if (n == 3)
+                    Harness.Mouse("OnMouseUp", MouseButtons.Left, 15, 22);
+                return n == 4;
+            });
+
+            Assert.Equal(new object[] { new Vector2(15, 22), new Vector2(5, 2), true, true, "a", 2 }, seen[0]);
+            Assert.Equal(new object[] { new Vector2(15, 22), Vector2.Zero, false, true, "", 0 }, seen[1]);
+            Assert.Equal(new object[] { new Vector2(15, 22), Vector2.Zero, false, false, "", 0 }, seen[2]);
+        }
+
+        [Fact]
+        public void TimeCapsTheStepAddsItUpAndCountsFramesEachSecond()
+        {
+            float total = 0, capped = 0, added = 0;
+            int frames = 0;
+            Stopwatch clock = Stopwatch.StartNew();
+            Harness.Run(() => { }, n =>
+            {
+                if (n == 1)
+                {
+                    total = Time.Total;
+                    Thread.Sleep(50);
+                }
+                if (n == 2)
+                {
+                    capped = Time.Delta;
+                    added = Time.Total - total;
+                }
+                frames = n + 1;
+                return clock.ElapsedMilliseconds > 2200;
+            });
+
+            Assert.Equal(1 / 60f, capped, 4);
+            Assert.Equal(capped, added, 4);
+            Assert.InRange(Time.FPS, 10, frames);
+
+            Time.StartWatch();
+            Thread.Sleep(100);
+            Assert.InRange(Time.StopWatch(), 0.09f, 0.5f);
+        }
+
+        [Fact]
+        public void OldGameRunsTheSceneUntilItExits()
+        {
+            // Game.Run left its window's SwapBuffer there; OldGame adds its own.
+            OldGame.Loader.SwapBuffer = null;
+            var scene = new Scene();
+            Game.CurrentScene = scene;
+            var probe = new Probe();
+            OldGame.AddScene(scene);
+            using (var game = new OldGame(320, 240))
+            {
+                game.Context.ErrorChecking = false;
+                game.UpdateFrame += (sender, e) =>
+                {
+                    if (probe.Count("Render") >= 3)
+                        game.Exit();
+                };
+                game.Run();
+            }
+
+            Assert.Equal(1, probe.Count("Load"));
+            Assert.True(probe.Count("Update") >= 3);
+            Assert.True(probe.Count("Draw") >= 3);
+            Assert.NotNull(OldGame.Console);
         }
     }
 }

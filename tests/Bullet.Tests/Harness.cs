@@ -56,13 +56,40 @@ namespace Bullet.Tests
         }
 
         /// <summary>
-        /// The colour at (x, y), y counted from the top as in the orthographic pass.
+        /// The colours of a w x h block at (x, y), y counted from the top as in the orthographic
+        /// pass: [row, column, channel], rows from the top.
         /// </summary>
-        public static byte[] Pixel(int x, int y)
+        public static byte[,,] Pixels(int x, int y, int w, int h)
         {
-            byte[] rgb = new byte[3];
-            GL.ReadPixels(x, 600 - 1 - y, 1, 1, PixelFormat.Rgb, PixelType.UnsignedByte, rgb);
-            return rgb;
+            byte[] rgb = new byte[w * h * 3];
+            GL.PixelStore(PixelStoreParameter.PackAlignment, 1);
+            GL.ReadPixels(x, 600 - y - h, w, h, PixelFormat.Rgb, PixelType.UnsignedByte, rgb);
+            var block = new byte[h, w, 3];
+            for (int row = 0; row < h; row++)
+                for (int i = 0; i < w * 3; i++)
+                    block[h - 1 - row, i / 3, i % 3] = rgb[(row * w * 3) + i];
+            return block;
+        }
+
+        /// <summary>
+        /// How many pixels of the block match.
+        /// </summary>
+        public static int Count(byte[,,] block, Func<byte, byte, byte, bool> match)
+        {
+            int n = 0;
+            for (int row = 0; row < block.GetLength(0); row++)
+                for (int col = 0; col < block.GetLength(1); col++)
+                    if (match(block[row, col, 0], block[row, col, 1], block[row, col, 2]))
+                        n++;
+            return n;
+        }
+
+        /// <summary>
+        /// Differs from the clear colour (0, 18, 25).
+        /// </summary>
+        public static bool Drawn(byte r, byte g, byte b)
+        {
+            return r > 8 || Math.Abs(g - 18) > 8 || Math.Abs(b - 25) > 8;
         }
 
         class TestScene : Scene
@@ -73,8 +100,8 @@ namespace Bullet.Tests
             public override void Load()
             {
                 OnLoad();
-                new Driver { Frame = Frame };
                 base.Load();
+                new Driver { Frame = Frame };
             }
         }
 
