@@ -15,6 +15,7 @@ namespace Bullet.Tests
     class Probe : GameObject
     {
         public List<string> Calls = new List<string>();
+        public System.Action Drawn;
 
         public Probe(GameObject parent = null) : base(parent) { }
 
@@ -24,32 +25,36 @@ namespace Bullet.Tests
         public override void Update() { Calls.Add("Update"); base.Update(); }
         public override void DrawBackground() { Calls.Add("DrawBackground"); base.DrawBackground(); }
         public override void Render() { Calls.Add("Render"); base.Render(); }
-        public override void Draw() { Calls.Add("Draw"); base.Draw(); }
+        public override void Draw() { Calls.Add("Draw"); Drawn?.Invoke(); base.Draw(); }
     }
 
     public class GameTests
     {
         [Fact]
-        public void RunsTheSceneFrameByFrameUntilF12ClosesTheWindow()
+        public void RunsTheStartSceneFrameByFrameUntilF12ClosesTheWindow()
         {
-            Probe root = null, child = null, disabled = null;
-            Harness.Run(() =>
+            var scene = new StartScene();
+            Game.CurrentScene = scene;
+            Probe root = new Probe(), disabled = new Probe { Enabled = false }, child = null;
+            byte[,,] corner = null;
+            root.Drawn = () =>
             {
-                root = new Probe();
-                disabled = new Probe { Enabled = false };
-            }, n =>
-            {
-                if (n == 0)
+                if (root.Count("Draw") == 1)
                     child = new Probe(root);
-                if (n == 1)
+                if (root.Count("Draw") == 2)
+                {
+                    corner = Harness.Pixels(0, 590, 10, 10);
                     Harness.Send("OnKeyDown", new KeyEventArgs(Keys.F12));
-                return n > 100;
-            });
+                }
+            };
+            Harness.Run(scene);
 
             Assert.Equal(new[] { "Load", "Update", "DrawBackground", "Render", "Draw", "Update", "DrawBackground", "Render", "Draw" }, root.Calls);
-            // The child came after loading: the next draw loads it, and Update skips it until then.
-            Assert.Equal(new[] { "Load", "DrawBackground", "Render", "Draw" }, child.Calls);
+            // The child came during a draw, which loads it lazily.
+            Assert.Equal(new[] { "Draw", "Load", "Update", "DrawBackground", "Render", "Draw" }, child.Calls);
             Assert.Equal(new[] { "Load" }, disabled.Calls);
+            // The sky fills the frame.
+            Assert.Equal(100, Harness.Count(corner, Harness.Drawn));
         }
 
         [Fact]
@@ -187,9 +192,10 @@ namespace Bullet.Tests
         [Fact]
         public void OldGameRunsTheSceneUntilItExits()
         {
-            // Game.Run left its window's SwapBuffer there; OldGame adds its own.
+            // Game.Run left its window's SwapBuffer and the orthographic size there.
             OldGame.Loader.SwapBuffer = null;
-            var scene = new Scene();
+            Settings.OrthoWidth = Settings.OrthoHeight = 0;
+            var scene = new StartScene();
             Game.CurrentScene = scene;
             var probe = new Probe();
             OldGame.AddScene(scene);

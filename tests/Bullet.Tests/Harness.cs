@@ -31,8 +31,13 @@ namespace Bullet.Tests
         /// </summary>
         public static void Run(Action load, Func<int, bool> frame)
         {
+            Run(new TestScene { OnLoad = load, Frame = frame });
+        }
+
+        public static void Run(Scene scene)
+        {
             GC.KeepAlive(keeper);
-            Game.Run(new TestScene { OnLoad = load, Frame = frame }, 800, 600);
+            Game.Run(scene, 800, 600);
         }
 
         /// <summary>
