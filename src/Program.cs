@@ -3,7 +3,6 @@ using Bullet.gfx;
 using Bullet.sys;
 using Bullet.sys.Manipulators;
 using Bullet.ui;
-using OpenTK.Graphics.OpenGL;
 
 namespace Bullet
 {
@@ -79,7 +78,6 @@ namespace Bullet
             Shader.Update();
             Shader.BindTextures();
             cube.Draw();
-            GL.ActiveTexture(TextureUnit.Texture0);
             base.Render();
         }
     }

@@ -43,7 +43,7 @@ namespace Bullet.Tests
                     child = new Probe(root);
                 if (root.Count("Draw") == 2)
                 {
-                    corner = Harness.Pixels(0, 590, 10, 10);
+                    corner = Harness.Pixels(0, 540, 60, 60);
                     Harness.Send("OnKeyDown", new KeyEventArgs(Keys.F12));
                 }
             };
@@ -53,8 +53,9 @@ namespace Bullet.Tests
             // The child came during a draw, which loads it lazily.
             Assert.Equal(new[] { "Draw", "Load", "Update", "DrawBackground", "Render", "Draw" }, child.Calls);
             Assert.Equal(new[] { "Load" }, disabled.Calls);
-            // The sky fills the frame.
-            Assert.Equal(100, Harness.Count(corner, Harness.Drawn));
+            // The sky's noise fills the frame.
+            Assert.Equal(3600, Harness.Count(corner, Harness.Drawn));
+            Assert.True(Harness.Count(corner, (r, g, b) => System.Math.Abs(r - corner[0, 0, 0]) > 10) > 100);
         }
 
         [Fact]
