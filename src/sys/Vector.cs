@@ -105,10 +105,5 @@ namespace Bullet.sys
         {
             return new float[] { v.X, v.Y, v.Z };
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1}, {2})", X, Y, Z);
-        }
     }
 }

@@ -37,6 +37,7 @@ namespace Bullet.Tests
             Game.CurrentScene = scene;
             Probe root = new Probe(), disabled = new Probe { Enabled = false }, child = null;
             byte[,,] corner = null;
+            int[] viewport = new int[4];
             root.Drawn = () =>
             {
                 if (root.Count("Draw") == 1)
@@ -44,6 +45,7 @@ namespace Bullet.Tests
                 if (root.Count("Draw") == 2)
                 {
                     corner = Harness.Pixels(0, 540, 60, 60);
+                    OpenTK.Graphics.OpenGL.GL.GetInteger(OpenTK.Graphics.OpenGL.GetPName.Viewport, viewport);
                     Harness.Send("OnKeyDown", new KeyEventArgs(Keys.F12));
                 }
             };
@@ -53,6 +55,7 @@ namespace Bullet.Tests
             // The child came during a draw, which loads it lazily.
             Assert.Equal(new[] { "Draw", "Load", "Update", "DrawBackground", "Render", "Draw" }, child.Calls);
             Assert.Equal(new[] { "Load" }, disabled.Calls);
+            Assert.Equal(new[] { 0, 0, 800, 600 }, viewport);
             // The sky's noise fills the frame.
             Assert.Equal(3600, Harness.Count(corner, Harness.Drawn));
             Assert.True(Harness.Count(corner, (r, g, b) => System.Math.Abs(r - corner[0, 0, 0]) > 10) > 100);

@@ -89,6 +89,12 @@ namespace Bullet.Tests
             return n;
         }
 
+        public static void Near(Bullet.sys.Vector expected, Bullet.sys.Vector actual)
+        {
+            Xunit.Assert.True(Bullet.sys.Calc.LessDistance(expected, actual, 0.001f),
+                string.Format("({0}, {1}, {2}) != ({3}, {4}, {5})", expected.X, expected.Y, expected.Z, actual.X, actual.Y, actual.Z));
+        }
+
         /// <summary>
         /// Differs from the clear colour (0, 18, 25).
         /// </summary>

@@ -6,11 +6,6 @@ namespace Bullet.Tests
 {
     public class MathTests
     {
-        static void Near(Vector expected, Vector actual)
-        {
-            Assert.True(Calc.LessDistance(expected, actual, 0.001f), expected + " != " + actual);
-        }
-
         [Fact]
         public void ClampMinMaxAndWrapKeepValuesInRange()
         {
@@ -24,9 +19,9 @@ namespace Bullet.Tests
         [Fact]
         public void RotationsCrossAndDotFollowTheirSense()
         {
-            Near(Vector.UnitX, Calc.RotateY(Vector.UnitZ, 90));
-            Near(-Vector.UnitY, Calc.Rotate(Vector.UnitX, Vector.UnitZ * 3, 90));
-            Near(new Vector(1, 2, 3), Calc.Rotate(new Vector(1, 2, 3), Vector.UnitY, 0));
+            Harness.Near(Vector.UnitX, Calc.RotateY(Vector.UnitZ, 90));
+            Harness.Near(-Vector.UnitY, Calc.Rotate(Vector.UnitX, Vector.UnitZ * 3, 90));
+            Harness.Near(new Vector(1, 2, 3), Calc.Rotate(new Vector(1, 2, 3), Vector.UnitY, 0));
             Assert.Equal(Vector.UnitZ, Calc.Cross(Vector.UnitX, Vector.UnitY));
             Assert.Equal(32, Calc.DotProduct(new Vector(1, 2, 3), new Vector(4, 5, 6)));
             Assert.Equal(11, Calc.DotProduct(new Vector2(1, 2), new Vector2(3, 4)));
@@ -36,9 +31,9 @@ namespace Bullet.Tests
         public void LerpClampsItsAmount()
         {
             Vector target = new Vector(8, 0, -4);
-            Near(new Vector(2, 0, -1), Calc.Lerp(Vector.Zero, target, 0.25f));
-            Near(target, Calc.Lerp(Vector.Zero, target, 2));
-            Near(Vector.Zero, Calc.Lerp(Vector.Zero, target, -1));
+            Harness.Near(new Vector(2, 0, -1), Calc.Lerp(Vector.Zero, target, 0.25f));
+            Harness.Near(target, Calc.Lerp(Vector.Zero, target, 2));
+            Harness.Near(Vector.Zero, Calc.Lerp(Vector.Zero, target, -1));
             Matrix half = Calc.Lerp(Matrix.Identity, Matrix.Translation(4, 0, 0) * Matrix.Scale(new Vector(3, 3, 3)), 0.5f);
             Assert.Equal(new[] { 6f, 2f, 1f }, new[] { half.M30, half.M00, half.M33 });
         }
@@ -48,7 +43,7 @@ namespace Bullet.Tests
         {
             Vector[] triangle = { Vector.Zero, new Vector(0, 2, 0), new Vector(-2, 0, 0) };
             Vector2[] uv = { Vector2.Zero, new Vector2(1, 0), new Vector2(0, 1) };
-            Near(Vector.UnitY, Calc.TangentUniform(triangle, uv, Vector.UnitZ));
+            Harness.Near(Vector.UnitY, Calc.TangentUniform(triangle, uv, Vector.UnitZ));
         }
 
         [Fact]
@@ -57,15 +52,15 @@ namespace Bullet.Tests
             Assert.Equal(0, Calc.Angle(new Vector2(1, 1), new Vector2(1, 1)));
             Assert.Equal(360, Calc.Angle(Vector2.Zero, Vector2.UnitY), 3);
             Assert.Equal(-90, Calc.Angle(Vector2.UnitY, Vector2.UnitX), 3);
-            Near(-Vector.UnitX, Calc.BounceOff(Vector.UnitX, Vector.UnitZ));
+            Harness.Near(-Vector.UnitX, Calc.BounceOff(Vector.UnitX, Vector.UnitZ));
         }
 
         [Fact]
         public void TransformTreatsVectorsAsPoints()
         {
             Matrix m = Matrix.Scale(new Vector(2, 2, 2)) * Matrix.Translation(1, 0, 0);
-            Near(new Vector(3, 4, 6), Calc.Transform(new Vector(1, 2, 3), m));
-            Near(new Vector(1.5f, 2, 3), Calc.Transform(new Vector(1, 2, 3), m, 0.5f));
+            Harness.Near(new Vector(3, 4, 6), Calc.Transform(new Vector(1, 2, 3), m));
+            Harness.Near(new Vector(1.5f, 2, 3), Calc.Transform(new Vector(1, 2, 3), m, 0.5f));
             OpenTK.Vector4 direction = Calc.Transform(new OpenTK.Vector4(1, 2, 3, 0), m);
             Assert.Equal(new OpenTK.Vector4(2, 4, 6, 0), direction);
             Assert.True(Calc.LessDistance(Vector.Zero, Vector.UnitX, 1.01f));
@@ -100,11 +95,11 @@ namespace Bullet.Tests
         [Fact]
         public void MatrixAppliesLeftThenRight()
         {
-            Near(new Vector(3, 0, 0), Calc.Transform(Vector.UnitX, Matrix.Scale(new Vector(2, 2, 2)) * Matrix.Translation(1, 0, 0)));
-            Near(new Vector(4, 0, 0), Calc.Transform(Vector.UnitX, Matrix.Mul(Matrix.Translation(1, 0, 0), Matrix.Scale(new Vector(2, 2, 2)))));
-            Near(Vector.UnitY, Calc.Transform(Vector.UnitX, Matrix.RotationZ(Calc.PI / 2)));
-            Near(Vector.UnitZ, Calc.Transform(Vector.UnitY, Matrix.RotationX(Calc.PI / 2)));
-            Near(-Vector.UnitX, Calc.Transform(Vector.UnitZ, Matrix.RotationY(-Calc.PI / 2)));
+            Harness.Near(new Vector(3, 0, 0), Calc.Transform(Vector.UnitX, Matrix.Scale(new Vector(2, 2, 2)) * Matrix.Translation(1, 0, 0)));
+            Harness.Near(new Vector(4, 0, 0), Calc.Transform(Vector.UnitX, Matrix.Mul(Matrix.Translation(1, 0, 0), Matrix.Scale(new Vector(2, 2, 2)))));
+            Harness.Near(Vector.UnitY, Calc.Transform(Vector.UnitX, Matrix.RotationZ(Calc.PI / 2)));
+            Harness.Near(Vector.UnitZ, Calc.Transform(Vector.UnitY, Matrix.RotationX(Calc.PI / 2)));
+            Harness.Near(-Vector.UnitX, Calc.Transform(Vector.UnitZ, Matrix.RotationY(-Calc.PI / 2)));
         }
 
         [Fact]
@@ -112,7 +107,7 @@ namespace Bullet.Tests
         {
             Matrix m = Matrix.RotationY(0.3f) * Matrix.Translation(1, 2, 3);
             Vector p = new Vector(4, 5, 6);
-            Near(p, Calc.Transform(Calc.Transform(p, m), Matrix.Invert(m)));
+            Harness.Near(p, Calc.Transform(Calc.Transform(p, m), Matrix.Invert(m)));
             Matrix inverted = m;
             inverted.Invert();
             Assert.Equal(Matrix.Invert(m), inverted);

@@ -42,7 +42,7 @@ namespace Bullet.Tests
         }
 
         [Fact]
-        public void F9OpensTheEditorAndF5SavesAndRebuilds()
+        public void F9AndF11ToggleTheEditorsAndF5SavesAndRebuilds()
         {
             string vertex = File.ReadAllText("Data/Shaders/FragmentLighting.vs");
             string fragment = File.ReadAllText("Data/Shaders/FragmentLighting.fs");
@@ -53,7 +53,10 @@ namespace Bullet.Tests
                 Harness.Run(() => lit = new LitCube(), n =>
                 {
                     if (n == 0)
+                    {
                         Harness.Key(Keys.F9);
+                        Harness.Key(Keys.F11);
+                    }
                     if (n == 1)
                     {
                         Harness.Key(Keys.End);
@@ -61,7 +64,10 @@ namespace Bullet.Tests
                             Harness.Send("OnKeyPress", new KeyPressEventArgs(c));
                     }
                     if (n == 2)
+                    {
+                        Harness.Key(Keys.F11);
                         Harness.Key(Keys.F5);
+                    }
                     if (n == 3)
                     {
                         int count;

@@ -9,11 +9,6 @@ namespace Bullet.Tests
 {
     public class SysTests
     {
-        static void Near(Vector expected, Vector actual)
-        {
-            Assert.True(Calc.LessDistance(expected, actual, 0.001f), expected + " != " + actual);
-        }
-
         [Fact]
         public void SplineInterpolatesThroughItsPoints()
         {
@@ -21,7 +16,7 @@ namespace Bullet.Tests
             for (int i = 0; i < 4; i++)
                 spline.AddPoint(new Vector(i, 0, 0));
 
-            Near(new Vector(1.5f, 0, 0), spline.Interpolate(1, 0.5f));
+            Harness.Near(new Vector(1.5f, 0, 0), spline.Interpolate(1, 0.5f));
             Assert.Equal(new Vector(1, 0, 0), spline.Interpolate(1, 0));
             Assert.Equal(new Vector(2, 0, 0), spline.Interpolate(1, 1));
             Assert.Equal(new Vector(2, 0, 0), spline.Interpolate(0.5f));
@@ -54,12 +49,12 @@ namespace Bullet.Tests
             path.AddNode(2, new Vector(0, Calc.PI / 2, 0));
 
             Assert.Equal(3, path.Count);
-            Near(new Vector(2, 0, 2), path.NodePosition(2));
+            Harness.Near(new Vector(2, 0, 2), path.NodePosition(2));
             Assert.Equal(Vector.Zero, path.NodePosition(3));
             Assert.Equal(Vector.Zero, path.NodeRotation(-1));
-            Near(new Vector(0, 0, 1), path.GetPositionAt(0.5f));
-            Near(new Vector(0.5f, 0, 2), path.GetPositionAt(1.25f));
-            Near(new Vector(0, 0, 2), path.GetPositionAt(7));
+            Harness.Near(new Vector(0, 0, 1), path.GetPositionAt(0.5f));
+            Harness.Near(new Vector(0.5f, 0, 2), path.GetPositionAt(1.25f));
+            Harness.Near(new Vector(0, 0, 2), path.GetPositionAt(7));
         }
 
         [Fact]
@@ -138,11 +133,11 @@ namespace Bullet.Tests
             var parent = new GameObject { Position = new Vector(1, 0, 0), Rotation = new Vector(0, 0, 90) };
             var child = new GameObject(parent) { Position = new Vector(1, 0, 0), Scale = new Vector(2, 2, 2) };
 
-            Near(new Vector(1, 2, 0), Calc.Transform(Vector.UnitX, new GameObject { Rotation = new Vector(0, 0, 90), Scale = new Vector(2, 2, 2), Position = new Vector(1, 0, 0) }.LocalTransform));
-            Near(new Vector(1, 3, 0), Calc.Transform(Vector.UnitX, child.Transform));
-            Near(new Vector(1, 1, 0), child.WorldPosition);
-            Near(new Vector(1, 1, 1), child.WorldPositionWithOffset(new Vector(0, 0, 0.5f)));
-            Near(new Vector(1, 0, 1), parent.WorldPositionWithOffset(Vector.UnitZ));
+            Harness.Near(new Vector(1, 2, 0), Calc.Transform(Vector.UnitX, new GameObject { Rotation = new Vector(0, 0, 90), Scale = new Vector(2, 2, 2), Position = new Vector(1, 0, 0) }.LocalTransform));
+            Harness.Near(new Vector(1, 3, 0), Calc.Transform(Vector.UnitX, child.Transform));
+            Harness.Near(new Vector(1, 1, 0), child.WorldPosition);
+            Harness.Near(new Vector(1, 1, 1), child.WorldPositionWithOffset(new Vector(0, 0, 0.5f)));
+            Harness.Near(new Vector(1, 0, 1), parent.WorldPositionWithOffset(Vector.UnitZ));
         }
 
         [Fact]
@@ -188,7 +183,7 @@ namespace Bullet.Tests
             var verts = (Vector[])typeof(Cylinder).GetField("verts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cylinder);
 
             // The last rim point comes round to where the rim starts, a full turn on.
-            Near(Vector.UnitZ, verts[7]);
+            Harness.Near(Vector.UnitZ, verts[7]);
             for (int i = 1; i < 7; i++)
                 Assert.Equal((verts[2] - verts[1]).Length, (verts[i + 1] - verts[i]).Length, 4);
         }
