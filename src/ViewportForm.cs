@@ -77,7 +77,8 @@ namespace Bullet
         }
 
 		/// <summary>
-		/// Key presses are recorded here and releases in KeyUp. KeyDown only handles F12.
+		/// Key presses are recorded here and releases in KeyUp. Mono raises no PreviewKeyDown
+		/// from Application.DoEvents, so KeyDown records them too, and handles F12.
 		/// </summary>
 		void glControl_PreviewKeyDown (object sender, PreviewKeyDownEventArgs e)
 		{
@@ -119,6 +120,7 @@ namespace Bullet
 
         void glControl_KeyDown(object sender, KeyEventArgs e)
         {
+            Input.Set(e.KeyCode, true);
             // Closing the form reaches Game.Shutdown through OnFormClosed.
             if (e.KeyCode == Keys.F12)
                 Close();

@@ -57,7 +57,7 @@ namespace Bullet.Tests
 
         public static void Key(Keys key)
         {
-            Send("OnPreviewKeyDown", new PreviewKeyDownEventArgs(key));
+            Send("OnKeyDown", new KeyEventArgs(key));
         }
 
         /// <summary>
