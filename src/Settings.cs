@@ -21,7 +21,7 @@ namespace Bullet
         public static Point WindowCenter;
         public static bool FullScreen;
 
-        public static float Aspect { get { return 1; } }
+        public static float Aspect { get { return (float)Width / Height; } }
 
         /// <summary>
         /// Integer division, so an odd OrthoWidth of 801 gives 400, not 400.5.

@@ -34,12 +34,11 @@ namespace Bullet.ui
 			base.Update();
 			// Dragging the title bar moves the whole frame by the same delta each update.
 			Position += TitleBar.DragDelta.Xy;
-			// Text is queued during Update and only drawn when Draw flushes MonoFont.
-			MonoFont.Add(Vector2.Zero, TitleBar.Name);
 		}
 		public override void Draw()
 		{
 			base.Draw();
+			MonoFont.Add(Vector2.Zero, TitleBar.Name);
 			MonoFont.Draw();
 		}
 	}

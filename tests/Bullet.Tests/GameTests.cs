@@ -65,12 +65,15 @@ namespace Bullet.Tests
         public void CameraProjectsWhatIsAheadToTheCentreAndMovesTowardIt()
         {
             Vector centre = Vector.Zero, ahead = new Vector(-5, 0, 5);
-            float before = 0, after = 0;
+            float before = 0, after = 0, unitX = 0, unitY = 0;
             Ray ray = null;
             Harness.Run(() => { }, n =>
             {
                 Camera camera = Game.CurrentScene.Camera;
                 camera.Position = new Vector(0, 0, 5);
+                Vector origin = Calc.Project(Vector.Zero, Matrix.Identity);
+                unitX = (Calc.Project(Vector.UnitX, Matrix.Identity) - origin).Length;
+                unitY = (Calc.Project(Vector.UnitY, Matrix.Identity) - origin).Length;
                 camera.Rotation = new Vector(0, 90, 0);
                 centre = Calc.Project(ahead, Matrix.Identity);
                 ray = Calc.ScreenToWorld(new Vector2(400, 300));
@@ -83,6 +86,9 @@ namespace Bullet.Tests
             Assert.Equal(400, centre.X, 2);
             Assert.Equal(300, centre.Y, 2);
             Assert.True(after < before);
+            // Width over height keeps a unit as wide as it is tall.
+            Assert.True(unitX > 100);
+            Assert.Equal(unitX, unitY, 1);
             Assert.Equal(new Vector(0, 0, 5), ray.Origin);
             Assert.Equal(1, System.Math.Abs(ray.Direction.X), 3);
         }
@@ -119,8 +125,11 @@ namespace Bullet.Tests
         public void DraggingTheTitleBarMovesTheFrame()
         {
             Frame frame = null;
+            byte[,,] bar = null;
             Harness.Run(() => frame = new Frame { Width = 200, Height = 100, Position = new Vector(100, 100, 0) }, n =>
             {
+                if (n == 6)
+                    bar = Harness.Pixels(130, 110, 200, 16);
                 if (n == 1)
                     Harness.Mouse("OnMouseMove", MouseButtons.None, 150, 108);
                 if (n == 2)
@@ -133,6 +142,9 @@ namespace Bullet.Tests
             });
 
             Assert.Equal(new Vector(130, 110, 0), frame.Position);
+            // The title's text stands on the red bar that moved with it.
+            Assert.True(Harness.Count(bar, (r, g, b) => r > 200 && g < 50 && b < 50) > 1600);
+            Assert.True(Harness.Count(bar, (r, g, b) => g > 100) > 30);
         }
 
         [Fact]

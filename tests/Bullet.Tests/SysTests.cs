@@ -44,17 +44,18 @@ namespace Bullet.Tests
         [Fact]
         public void PathPlacesNodesAndBlendsAlongThem()
         {
-            var path = new Path();
+            var path = new Path(new Vector(1, 0, 0), Vector.UnitZ);
             path.AddNode(2, Vector.Zero);
             path.AddNode(2, new Vector(0, Calc.PI / 2, 0));
 
             Assert.Equal(3, path.Count);
-            Harness.Near(new Vector(2, 0, 2), path.NodePosition(2));
+            Harness.Near(new Vector(1, 0, 0), path.NodePosition(0));
+            Harness.Near(new Vector(3, 0, 2), path.NodePosition(2));
             Assert.Equal(Vector.Zero, path.NodePosition(3));
             Assert.Equal(Vector.Zero, path.NodeRotation(-1));
-            Harness.Near(new Vector(0, 0, 1), path.GetPositionAt(0.5f));
-            Harness.Near(new Vector(0.5f, 0, 2), path.GetPositionAt(1.25f));
-            Harness.Near(new Vector(0, 0, 2), path.GetPositionAt(7));
+            Harness.Near(new Vector(1, 0, 1), path.GetPositionAt(0.5f));
+            Harness.Near(new Vector(1.5f, 0, 2), path.GetPositionAt(1.25f));
+            Harness.Near(new Vector(1, 0, 2), path.GetPositionAt(7));
         }
 
         [Fact]

@@ -31,13 +31,13 @@ namespace Bullet.sys.Manipulators
         /// <summary>
         /// The rotation turns the path's starting Direction and does not add up across nodes. Z
         /// turns first, then X, then Y. Example: Direction UnitZ, no rotation and length 2 puts the
-        /// new node (0,0,2) past the last node, plus Position.
+        /// new node (0,0,2) past the last node.
         /// </summary>
         public void AddNode(float length, Vector rotation)
         {
             OpenTK.Vector3 dir = new OpenTK.Vector3(Direction.X, Direction.Y, Direction.Z);
             OpenTK.Vector3 newDir = OpenTK.Vector3.TransformNormal(dir, OpenTK.Matrix4.CreateRotationZ(rotation.Z) * OpenTK.Matrix4.CreateRotationX(rotation.X) * OpenTK.Matrix4.CreateRotationY(rotation.Y));
-            AddNode(new PathNode(Position + Nodes[Count - 1].Position + new Vector(newDir.X, newDir.Y, newDir.Z) * length, rotation, length));
+            AddNode(new PathNode(Nodes[Count - 1].Position + new Vector(newDir.X, newDir.Y, newDir.Z) * length, rotation, length));
         }
 
         public Vector NodePosition(int index)
@@ -45,7 +45,7 @@ namespace Bullet.sys.Manipulators
             // An index out of range gives Vector.Zero and does not throw.
             if (index >= Nodes.Count || index < 0)
                 return Vector.Zero;
-            return Nodes[index].Position + Position;
+            return Nodes[index].Position;
         }
 
 
