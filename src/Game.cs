@@ -65,6 +65,7 @@ namespace Bullet
                 scene.Render();
                 OldGame.Orthographic();
                 GL.Disable(EnableCap.DepthTest);
+                GL.Enable(EnableCap.Blend);
                 scene.Draw();
                 form.SwapBuffer();
             }

@@ -68,7 +68,6 @@ namespace Bullet
                 if (Parent == null)
                 {
                     Matrix m = Transform;
-                    m.Invert();
                     return Calc.Transform(Vector.Zero, m);
                 }
                 else

@@ -24,6 +24,7 @@ namespace Bullet
         public static bool Loading = true;
 
         private static List<Scene> scenes = new List<Scene>();
+        private bool fullScreenKeyHeld;
         /// <summary>
         /// Asks for a 1.2 context with the debug and forward-compatible flags.
         /// </summary>
@@ -48,7 +49,7 @@ namespace Bullet
             BassNet.Registration("registered.user@mail.example", "YOUR-BASSNET-REGISTRATION-KEY");
             // Opens the default sound device (-1) at 44100 Hz. This runs after the window exists
             // because its handle is read just above.
-            Bass.BASS_Init(-1, 44100, (BASSInit)(int)windowHandle, IntPtr.Zero, null);
+            Bass.BASS_Init(-1, 44100, BASSInit.BASS_DEVICE_DEFAULT, windowHandle, null);
             Mouse.Move += new EventHandler<MouseMoveEventArgs>(Mouse_Move);
         }
 
@@ -82,7 +83,7 @@ namespace Bullet
         /// </summary>
         public static void AdditiveBlending()
         {
-            GL.BlendFunc(BlendingFactorSrc.OneMinusSrcAlpha, BlendingFactorDest.One);
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.One);
         }
 
         public static void TranslucencyBlending()
@@ -169,7 +170,8 @@ namespace Bullet
                 Camera.MoveUp();
             if (Mouse[OpenTK.Input.MouseButton.Left])
                 Camera.MoveDown();
-            if (Keyboard[OpenTK.Input.Key.F12])
+            // Toggles once a press, not every frame the key is held.
+            if (Keyboard[OpenTK.Input.Key.F12] && !fullScreenKeyHeld)
             {
                 if (WindowState != OpenTK.WindowState.Fullscreen)
                 {
@@ -180,6 +182,7 @@ namespace Bullet
                     WindowState = OpenTK.WindowState.Normal;
                 }
             }
+            fullScreenKeyHeld = Keyboard[OpenTK.Input.Key.F12];
             for (int i = 0; i < scenes.Count; i++)
                 if (scenes[i] != null)
                     scenes[i].Update();
@@ -190,7 +193,8 @@ namespace Bullet
         protected override void OnRenderFrame(FrameEventArgs e)
         {
             // Draw order: backgrounds without depth testing, then the camera and 3D scenes with
-            // depth on and blending off, then the orthographic 2D overlay without depth testing.
+            // depth on and blending off, then the orthographic 2D overlay without depth testing and
+            // with blending.
             GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
 
             GL.Disable(EnableCap.DepthTest);
@@ -208,6 +212,7 @@ namespace Bullet
             Orthographic();
 
             GL.Disable(EnableCap.DepthTest);
+            GL.Enable(EnableCap.Blend);
             for (int i = 0; i < scenes.Count; i++)
                 if (scenes[i] != null)
                     scenes[i].Draw();

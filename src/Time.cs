@@ -9,7 +9,7 @@ namespace Bullet
   public static class Time
   {
     [DllImport("kernel32.dll")]
-    private static extern long GetTickCount();
+    private static extern uint GetTickCount();
 
     [DllImport("KERNEL32")]
     private static extern bool QueryPerformanceCounter(

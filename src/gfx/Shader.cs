@@ -143,12 +143,12 @@ namespace Bullet.gfx
 			}
 			//Get shader log
 			GL.GetShaderInfoLog(vertexShader, out vertexLog);
-			// Success is judged by the log text. A log that is empty, or that contains
-			// "successfully", counts as success.
+			// Success is the compile status; the log may hold warnings either way.
 			VertexEditor.Log = vertexLog;
 
-			//If there is some log and not a success message
-			if (vertexLog.Length > 0 && !vertexLog.Contains("successfully"))
+			int compiled;
+			GL.GetShader(vertexShader, ShaderParameter.CompileStatus, out compiled);
+			if (compiled == 0)
 			{
 				VertexEditor.CompilationFailed = true;
 				return false;
@@ -188,8 +188,9 @@ namespace Bullet.gfx
 			GL.GetShaderInfoLog(fragmentShader, out fragmentLog);
 			FragmentEditor.Log = fragmentLog;
 
-			//If there is some log and not a success message
-			if (fragmentLog.Length > 0 && !fragmentLog.Contains("successfully"))
+			int compiled;
+			GL.GetShader(fragmentShader, ShaderParameter.CompileStatus, out compiled);
+			if (compiled == 0)
 			{
 				FragmentEditor.CompilationFailed = true;
 				return false;
@@ -273,6 +274,12 @@ namespace Bullet.gfx
 					{
 						Unload();
 						CompileShader();
+					}
+					else
+					{
+						// The running program keeps its own shaders; the new ones go.
+						GL.DeleteShader(vertexShader);
+						GL.DeleteShader(fragmentShader);
 					}
 				}
 			// Tell the program we want to use it

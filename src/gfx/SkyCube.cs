@@ -93,6 +93,7 @@ namespace Bullet.gfx
                     image.SetPixel(x, y, Color.FromArgb(a, a, a, a));
                 }
             bottom = Texture.Load(image).Id;
+            image.Dispose();
             // Loading the sky also sets the camera's AutoPosition to 2 units along negative Z.
             OldGame.Camera.AutoPosition = Vector.UnitZ * -2;
 

@@ -26,19 +26,17 @@ namespace Bullet.gfx
 		{
 			shaderFile = "Texture";
 			texture = Texture.Load(TextureName);
+			// base.Load builds the program that the texture uniform is set on.
+			base.Load();
 
-			// This runs before base.Load, so program is still 0 and the texture uniform is not set
-			// on the shader program.
 			GL.UseProgram(program);
 
 			//Set texture unit to zero
 			int textureLoc = GL.GetUniformLocation(program, "texture");
-			// A sampler uniform takes a texture unit index, but the texture object id is passed
-			// here.
-			GL.Uniform1(textureLoc, texture.Id);
+			// A sampler uniform takes a texture unit index, not the texture object id.
+			GL.Uniform1(textureLoc, 0);
 
 			GL.UseProgram(0);
-			base.Load();
 		}
 
 		public override void Update()

@@ -72,6 +72,7 @@ namespace Bullet.gfx
             GL.GenBuffers(1, out indexBufferId);
             GL.BindBuffer(BufferTarget.ElementArrayBuffer, indexBufferId);
             GL.BufferData<int>(BufferTarget.ElementArrayBuffer, (IntPtr)(indices.Length * sizeof(int)), indices, BufferUsageHint.StaticDraw);
+            shader.End();
         }
     }
 }

@@ -113,6 +113,9 @@ namespace Bullet.gfx
             // The index count comes from the CPU-side array, so indices must not change after
             // upload.
             GL.DrawElements(BeginMode.Triangles, indices.Length, DrawElementsType.UnsignedInt, IntPtr.Zero);
+            // The arrays are turned off again, so no later draw reads past this model's buffers.
+            foreach (string attribute in new[] { "TexCoord", "Vertex", "Normal", "Color" })
+                GL.DisableVertexAttribArray(GL.GetAttribLocation(shader.program, attribute));
             shader.End();
             Game.CurrentScene.PopMatrix();
         }
@@ -157,6 +160,7 @@ namespace Bullet.gfx
             GL.BindBuffer(BufferTarget.ElementArrayBuffer, indexBufferId);
             // Indices are 32-bit, matching DrawElementsType.UnsignedInt in Draw.
             GL.BufferData<int>(BufferTarget.ElementArrayBuffer, (IntPtr)(indices.Length * sizeof(int)), indices, BufferUsageHint.StaticDraw);
+            shader.End();
         }
         #endregion
         #region Shapes
@@ -482,7 +486,7 @@ namespace Bullet.gfx
             verts.Add(-new Vector(0, 0, 0));
 
             norms.Add(Vector.UnitY);
-            norms.Add(Vector.UnitY);
+            norms.Add(-Vector.UnitY);
 
             for (int i = 0; i <= segments; i++)
             {
@@ -529,8 +533,12 @@ namespace Bullet.gfx
                 counter += 8;
             }
 
-            // Turns the whole mesh 270 degrees about X. Normals are left as they are.
-            for (int i = 0; i < verts.Count; i++) verts[i] = Calc.Rotate(verts[i], Vector.UnitX, 270);
+            // Turns the whole mesh 270 degrees about X, and its normals with it.
+            for (int i = 0; i < verts.Count; i++)
+            {
+                verts[i] = Calc.Rotate(verts[i], Vector.UnitX, 270);
+                norms[i] = Calc.Rotate(norms[i], Vector.UnitX, 270);
+            }
 
             // Each vertex gets the colour (1, 0, 0, 0).
             float[] colrs = new float[verts.Count*4];

@@ -119,8 +119,8 @@ namespace Bullet.sys
 
 			UnProject(new Vector(source.X, Settings.Height - source.Y, Game.CurrentScene.Camera.Far), mModel, Matrix.Mul(Game.CurrentScene.Camera.Transform, Game.CurrentScene.Camera.Projection), out Far);
 
-			// Near minus Far points from the far plane back toward the near plane. Swapping the
-			// operands reverses the ray direction.
+			// As window depths, Camera.Near lands in front of the camera and Camera.Far past the
+			// far plane, which comes out just behind it, so Near minus Far points into the scene.
 			Vector direction = (Near - Far).Normalize();
 
 			return new Ray(origin, direction);

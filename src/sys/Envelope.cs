@@ -37,12 +37,11 @@ namespace Bullet.sys
 					}
 				}
 
-				if (c >= 0)
-				{
-					l.Insert(c, Graphs[i]);
-					c = -1;
-				}
+				// After the last graph that starts earlier, or first where none does.
+				l.Insert(c + 1, Graphs[i]);
+				c = -1;
 			}
+			Graphs = l;
 		}
 
 		public class GraphContainer

@@ -83,9 +83,11 @@ namespace Bullet.sys
         public ShaderEditor(string text, string file)
             : base((GameObject)null)
         {
-            // Blank lines are dropped by RemoveEmptyEntries, so the text held here has no empty
-            // lines.
+            // Blank lines are dropped by RemoveEmptyEntries; blank text still gives the caret one
+            // empty line to stand on.
             lines.AddRange(text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+            if (lines.Count == 0)
+                lines.Add("");
             filename = file;
             Position = new Vector2(50, 50);
             Size = new Vector2(Settings.OrthoWidth - Position.X * 2, Settings.OrthoHeight - Position.Y * 2);

@@ -62,14 +62,18 @@ namespace Bullet.sys
 		}
 		public Vector Interpolate(float dis)
 		{
-			// Maps 0 to 1 over all points: with 4 points, 0.6 gives segment 2 at local 0.4.
-			float frac = dis * points.Count;
+			// Maps 0 to 1 over all segments: with 4 points, 0.6 gives segment 1 at local 0.8.
+			float frac = dis * (points.Count - 1);
 			int i = (int)frac;
 			dis = frac - i;
 			return Interpolate(i, dis);
 		}
 		public Vector Interpolate(int index, float dis)
 		{
+			// With no points there is nothing to follow.
+			if (points.Count == 0)
+				return Vector.Zero;
+
 			// The last point has no following segment, so it is returned as is.
 			if (index + 1 == points.Count)
 				return points[index];

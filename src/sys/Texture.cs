@@ -44,10 +44,12 @@ namespace Bullet.sys
             }
             else
             {
-                bitmap = new Bitmap(Image.FromFile(path));
+                using (Image image = Image.FromFile(path))
+                    bitmap = new Bitmap(image);
             }
 
             texture = Load(bitmap);
+            bitmap.Dispose();
             // Only textures that loaded are cached, so later calls with the same name reuse the
             // same GL id.
             if (texture != null)

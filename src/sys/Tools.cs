@@ -32,7 +32,7 @@ namespace Bullet.sys
 			}
 			catch
 			{
-				throw new Exception();
+				throw;
 			}
 			finally
 			{

@@ -81,9 +81,12 @@ namespace Bullet.sys
             Set(key.ToString(), down);
         }
 
+        /// <summary>
+        /// Mouse buttons are kept apart from keys of the same name, such as the Left arrow.
+        /// </summary>
         public static void Set(MouseButtons button, bool down)
         {
-            Set(button.ToString(), down);
+            Set("Mouse" + button.ToString(), down);
         }
 
         /// <summary>
@@ -129,7 +132,7 @@ namespace Bullet.sys
 
         public static bool Get(MouseButtons button)
         {
-            return Get(button.ToString());
+            return Get("Mouse" + button.ToString());
         }
 
         /// <summary>
@@ -155,7 +158,7 @@ namespace Bullet.sys
 
         public static bool GetOnce(MouseButtons button)
         {
-            return GetOnce(button.ToString());
+            return GetOnce("Mouse" + button.ToString());
         }
 
         public static bool GetOnce(string control)

@@ -47,7 +47,7 @@ namespace Bullet.ui
             {
                 DragDelta = cursor - previousCursor;
                 dragging = true;
-                if (!Input.Get("Left"))
+                if (!Input.Get(MouseButtons.Left))
                     dragging = false;
             }
             else

@@ -14,10 +14,10 @@ static int64_t nanoseconds(void)
     return (int64_t)now.tv_sec * 1000000000 + now.tv_nsec;
 }
 
-/* Milliseconds since an arbitrary start. */
-int64_t GetTickCount(void)
+/* Milliseconds since an arbitrary start, in 32 bits as Windows gives them. */
+uint32_t GetTickCount(void)
 {
-    return nanoseconds() / 1000000;
+    return (uint32_t)(nanoseconds() / 1000000);
 }
 
 /* The counter, in ticks of QueryPerformanceFrequency. */

@@ -106,10 +106,10 @@ namespace Bullet.Tests
         public void MeshesAndVboDrawThroughTheTextureShader()
         {
             var centres = new bool[5];
-            int mesh = 0;
+            int mesh = 0, texCoordsOn = 0;
+            Model quad = null, cube = null, sphere = null, cylinder = null;
             Harness.Run(() =>
             {
-                Model quad = null, cube = null, sphere = null, cylinder = null;
                 VBO vbo = null;
                 var renderer = new Renderer { Position = new Vector(0, 1, 0) };
                 renderer.Draw3D = () =>
@@ -127,6 +127,10 @@ namespace Bullet.Tests
                             new[] { 0, 1, 2, 0, 2, 3, 4, 5, 6, 4, 6, 7 });
                     }
                     new Action[] { quad.Draw, cube.Draw, sphere.Draw, cylinder.Draw, vbo.Draw }[mesh]();
+                    // The textured quad's coordinates are not left for the next mesh to read.
+                    int on;
+                    OpenTK.Graphics.OpenGL.GL.GetVertexAttrib(OpenTK.Graphics.OpenGL.GL.GetAttribLocation(quad.shader.program, "TexCoord"), OpenTK.Graphics.OpenGL.VertexAttribParameter.ArrayEnabled, out on);
+                    texCoordsOn += on;
                 };
             }, n =>
             {
@@ -136,6 +140,13 @@ namespace Bullet.Tests
             });
 
             Assert.Equal(new[] { true, true, true, true, true }, centres);
+            Assert.Equal(0, texCoordsOn);
+            // The cylinder's normals turn with it: the caps face along its axis, the bottom away
+            // from the top.
+            Vector axis = (cylinder.vertices[0] - cylinder.vertices[1]).Normalize();
+            Harness.Near(axis, cylinder.normals[0]);
+            Harness.Near(-axis, cylinder.normals[1]);
+            Harness.Near(-axis, cylinder.normals[4]);
         }
 
         [Fact]

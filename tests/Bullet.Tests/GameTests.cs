@@ -28,6 +28,22 @@ namespace Bullet.Tests
         public override void Draw() { Calls.Add("Draw"); Drawn?.Invoke(); base.Draw(); }
     }
 
+    /// <summary>
+    /// Records the window states OldGame asks for, and leaves the window as it is.
+    /// </summary>
+    class StateRecordingOldGame : OldGame
+    {
+        public List<OpenTK.WindowState> States = new List<OpenTK.WindowState>();
+
+        public StateRecordingOldGame() : base(320, 240) { }
+
+        public override OpenTK.WindowState WindowState
+        {
+            get { return States.Count == 0 ? OpenTK.WindowState.Normal : States[States.Count - 1]; }
+            set { States.Add(value); }
+        }
+    }
+
     public class GameTests
     {
         [Fact]
@@ -38,8 +54,10 @@ namespace Bullet.Tests
             Probe root = new Probe(), disabled = new Probe { Enabled = false }, child = null;
             byte[,,] corner = null;
             int[] viewport = new int[4];
+            bool blending = false;
             root.Drawn = () =>
             {
+                blending = OpenTK.Graphics.OpenGL.GL.IsEnabled(OpenTK.Graphics.OpenGL.EnableCap.Blend);
                 if (root.Count("Draw") == 1)
                     child = new Probe(root);
                 if (root.Count("Draw") == 2)
@@ -56,6 +74,8 @@ namespace Bullet.Tests
             Assert.Equal(new[] { "Draw", "Load", "Update", "DrawBackground", "Render", "Draw" }, child.Calls);
             Assert.Equal(new[] { "Load" }, disabled.Calls);
             Assert.Equal(new[] { 0, 0, 800, 600 }, viewport);
+            // The 2D pass blends again after the 3D pass turned blending off.
+            Assert.True(blending);
             // The sky's noise fills the frame.
             Assert.Equal(3600, Harness.Count(corner, Harness.Drawn));
             Assert.True(Harness.Count(corner, (r, g, b) => System.Math.Abs(r - corner[0, 0, 0]) > 10) > 100);
@@ -90,7 +110,7 @@ namespace Bullet.Tests
             Assert.True(unitX > 100);
             Assert.Equal(unitX, unitY, 1);
             Assert.Equal(new Vector(0, 0, 5), ray.Origin);
-            Assert.Equal(1, System.Math.Abs(ray.Direction.X), 3);
+            Assert.Equal(-1, ray.Direction.X, 3);
         }
 
         [Fact]
@@ -164,6 +184,9 @@ namespace Bullet.Tests
                 }
                 if (n >= 2)
                     seen.Add(new object[] { Input.Position, Input.Delta, Input.GetOnce(MouseButtons.Left), Input.Get(MouseButtons.Left), Input.Text, Input.Wheel });
+                // The Left arrow key is not the left button.
+                if (n == 2)
+                    Harness.Send("OnKeyUp", new KeyEventArgs(Keys.Left));
                 if (n == 3)
                     Harness.Mouse("OnMouseUp", MouseButtons.Left, 15, 22);
                 return n == 4;
@@ -214,22 +237,47 @@ namespace Bullet.Tests
             var scene = new StartScene();
             Game.CurrentScene = scene;
             var probe = new Probe();
+            bool blending = false;
+            int additiveSource = 0;
+            probe.Drawn = () =>
+            {
+                blending = OpenTK.Graphics.OpenGL.GL.IsEnabled(OpenTK.Graphics.OpenGL.EnableCap.Blend);
+                OldGame.AdditiveBlending();
+                additiveSource = OpenTK.Graphics.OpenGL.GL.GetInteger(OpenTK.Graphics.OpenGL.GetPName.BlendSrc);
+                OldGame.TranslucencyBlending();
+            };
             OldGame.AddScene(scene);
-            using (var game = new OldGame(320, 240))
+            using (var game = new StateRecordingOldGame())
             {
                 game.Context.ErrorChecking = false;
                 game.UpdateFrame += (sender, e) =>
                 {
+                    // F12 goes down after the first frame and stays held.
+                    if (probe.Count("Update") == 1)
+                    {
+                        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                        object keys = new OpenTK.Input.KeyboardState();
+                        typeof(OpenTK.Input.KeyboardState).GetMethod("SetKeyState", flags).Invoke(keys, new object[] { OpenTK.Input.Key.F12, true });
+                        var press = new OpenTK.Input.KeyboardKeyEventArgs();
+                        typeof(OpenTK.Input.KeyboardKeyEventArgs).GetProperty("Keyboard").SetValue(press, keys);
+                        typeof(OpenTK.Input.KeyboardDevice).GetMethod("HandleKeyDown", flags).Invoke(game.Keyboard, new object[] { game, press });
+                    }
                     if (probe.Count("Render") >= 3)
                         game.Exit();
                 };
                 game.Run();
+
+                // Holding F12 toggles full screen once.
+                Assert.Equal(new[] { OpenTK.WindowState.Normal, OpenTK.WindowState.Fullscreen }, game.States.ToArray());
             }
 
             Assert.Equal(1, probe.Count("Load"));
             Assert.True(probe.Count("Update") >= 3);
             Assert.True(probe.Count("Draw") >= 3);
             Assert.NotNull(OldGame.Console);
+            // The 2D pass blends, and additive blending weighs the source by its alpha.
+            Assert.True(blending);
+            Assert.Equal((int)OpenTK.Graphics.OpenGL.BlendingFactorSrc.SrcAlpha, additiveSource);
         }
     }
 }

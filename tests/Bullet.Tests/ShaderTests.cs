@@ -24,18 +24,23 @@ namespace Bullet.Tests
             FragmentLighting lighting = null;
             TextureShader textured = null;
             int[] linked = null;
+            int unit = -1;
             Harness.Run(() =>
             {
                 texture = Shader.Load("Texture");
                 lighting = new FragmentLighting();
-                textured = new TextureShader("MonoFont");
             }, n =>
             {
+                // Made mid-frame, where GL errors throw.
+                textured = new TextureShader("MonoFont");
+                GL.GetUniform(textured.program, GL.GetUniformLocation(textured.program, "texture"), out unit);
                 linked = new[] { Linked(texture), Linked(lighting), Linked(textured) };
                 return true;
             });
 
             Assert.Equal(new[] { 1, 1, 1 }, linked);
+            // The sampler reads texture unit 0.
+            Assert.Equal(0, unit);
             Assert.Same(texture, Shader.Load("Texture"));
             Assert.False(lighting.VertexEditor.CompilationFailed || lighting.FragmentEditor.CompilationFailed);
             Assert.Same(Texture.Load("MonoFont"), textured.texture);
@@ -59,8 +64,10 @@ namespace Bullet.Tests
                     }
                     if (n == 1)
                     {
+                        // A line that compiles with a warning in the log.
                         Harness.Key(Keys.End);
-                        foreach (char c in " // edited")
+                        Harness.Key(Keys.Return);
+                        foreach (char c in "#extension GL_EXT_none : enable")
                             Harness.Send("OnKeyPress", new KeyPressEventArgs(c));
                     }
                     if (n == 2)
@@ -86,8 +93,8 @@ namespace Bullet.Tests
 
                 Assert.True(lit.Shader.VertexEditor.Enabled);
                 Assert.False(lit.Shader.FragmentEditor.Enabled);
-                Assert.StartsWith("#version 120 // edited\r\n", File.ReadAllText("Data/Shaders/FragmentLighting.vs"));
-                Assert.Contains("#version 120 // edited", source);
+                Assert.StartsWith("#version 120\r\n#extension GL_EXT_none : enable\r\n", File.ReadAllText("Data/Shaders/FragmentLighting.vs"));
+                Assert.Contains("#extension GL_EXT_none : enable", source);
                 Assert.Equal(1, Linked(lit.Shader));
             }
             finally
@@ -163,6 +170,11 @@ namespace Bullet.Tests
             Press(editor, Keys.Left);
             Press(editor, Keys.Delete);
             Assert.Equal("aX cd\r\n", editor.Text);
+
+            var blank = new ShaderEditor("", "blank.vs");
+            Input.SetText("X");
+            blank.Update();
+            Assert.Equal("X\r\n", blank.Text);
         }
     }
 }

@@ -19,9 +19,12 @@ namespace Bullet.Tests
             Harness.Near(new Vector(1.5f, 0, 0), spline.Interpolate(1, 0.5f));
             Assert.Equal(new Vector(1, 0, 0), spline.Interpolate(1, 0));
             Assert.Equal(new Vector(2, 0, 0), spline.Interpolate(1, 1));
-            Assert.Equal(new Vector(2, 0, 0), spline.Interpolate(0.5f));
+            // 0 to 1 runs over the three segments, up to the last point.
+            Harness.Near(new Vector(1.5f, 0, 0), spline.Interpolate(0.5f));
+            Assert.Equal(new Vector(3, 0, 0), spline.Interpolate(1));
             Assert.Equal(new Vector(3, 0, 0), spline.Interpolate(3, 0.5f));
             Assert.Equal(Vector.Zero, spline.GetPoint(4));
+            Assert.Equal(Vector.Zero, new Spline().Interpolate(0.5f));
         }
 
         [Fact]
@@ -91,6 +94,16 @@ namespace Bullet.Tests
         }
 
         [Fact]
+        public void EnvelopeKeepsItsGraphsInStartOrder()
+        {
+            var envelope = new Envelope();
+            envelope.Add(new Graph(0, 1), 0.25f);
+            envelope.Add(new Graph(1, 0), -1);
+
+            Assert.Equal(new[] { -1, 0, 0.25f, 0.5f }, envelope.Graphs.ConvertAll(g => g.Start).ToArray());
+        }
+
+        [Fact]
         public void ToolsRoundTripXmlAndAMissingFileAnswersFalse()
         {
             string file = System.IO.Path.GetTempFileName();
@@ -137,6 +150,7 @@ namespace Bullet.Tests
             Harness.Near(new Vector(1, 2, 0), Calc.Transform(Vector.UnitX, new GameObject { Rotation = new Vector(0, 0, 90), Scale = new Vector(2, 2, 2), Position = new Vector(1, 0, 0) }.LocalTransform));
             Harness.Near(new Vector(1, 3, 0), Calc.Transform(Vector.UnitX, child.Transform));
             Harness.Near(new Vector(1, 1, 0), child.WorldPosition);
+            Harness.Near(new Vector(1, 0, 0), parent.WorldPosition);
             Harness.Near(new Vector(1, 1, 1), child.WorldPositionWithOffset(new Vector(0, 0, 0.5f)));
             Harness.Near(new Vector(1, 0, 1), parent.WorldPositionWithOffset(Vector.UnitZ));
         }
