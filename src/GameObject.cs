@@ -77,8 +77,8 @@ namespace Bullet
 
         public virtual void Load()
         {
-            foreach (var see in Childs)
-                see.Load();
+            foreach (var child in Childs)
+                child.Load();
 
             Loaded = true;
         }
@@ -148,26 +148,26 @@ namespace Bullet
 
         public virtual void Unload()
         {
-            foreach (var see in Childs)
-                see.Unload();
+            foreach (var child in Childs)
+                child.Unload();
         }
 
         public virtual void EditorUpdate()
         {
-            foreach (var see in Childs)
-                see.EditorUpdate();
+            foreach (var child in Childs)
+                child.EditorUpdate();
         }
 
         public virtual void EditorRender()
         {
-            foreach (var see in Childs)
-                see.EditorRender();
+            foreach (var child in Childs)
+                child.EditorRender();
         }
 
         public virtual void EditorDraw()
         {
-            foreach (var see in Childs)
-                see.EditorDraw();
+            foreach (var child in Childs)
+                child.EditorDraw();
         }
 
         /// <summary>
@@ -212,8 +212,8 @@ namespace Bullet
 
         private void DestroyChilds()
         {
-            foreach (var see in Childs)
-                see.DestroyChilds();
+            foreach (var child in Childs)
+                child.DestroyChilds();
         }
 
         protected GameObject Root
@@ -243,9 +243,9 @@ namespace Bullet
         /// Only GameObject.Load sets this. An override that skips base.Load leaves the object
         /// unloaded, so parents skip its Update and draws call Load again every frame.
         /// </summary>
-        private bool l;
+        private bool loaded;
         [XmlIgnore]
-        public bool Loaded { get { return l; } private set { l = value; } }
+        public bool Loaded { get { return loaded; } private set { loaded = value; } }
         public void FinishedLoading()
         {
         }
