@@ -46,9 +46,9 @@ namespace Bullet
 
         public Matrix LocalTransform
         {
-            // Rotation is in degrees, and 0.01745329252 is pi/180, so 90 becomes about 1.5708
+            // Rotation is in degrees, and Calc.Rad is pi/180, so 90 becomes about 1.5708
             // radians. The steps run in the order scale, X, Y, Z rotation, then translation.
-            get { return Matrix.Scale(Scale) * Matrix.RotationX(Rotation.X*0.01745329252f) * Matrix.RotationY(Rotation.Y * 0.01745329252f) * Matrix.RotationZ(Rotation.Z * 0.01745329252f) * Matrix.Translation(Position.X, Position.Y, Position.Z); } 
+            get { return Matrix.Scale(Scale) * Matrix.RotationX(Rotation.X * Calc.Rad) * Matrix.RotationY(Rotation.Y * Calc.Rad) * Matrix.RotationZ(Rotation.Z * Calc.Rad) * Matrix.Translation(Position.X, Position.Y, Position.Z); } 
         }
 
         public Matrix Transform

@@ -26,7 +26,7 @@ namespace Bullet.gfx
 			for(int i = 1; i < segments + 1; i++)
 			{
 				// Float division, so the last rim point lands on 360 degrees for any count.
-				OpenTK.Vector3 v = OpenTK.Vector3.TransformNormal(OpenTK.Vector3.UnitZ, OpenTK.Matrix4.CreateRotationY((360f / segments * i) * 0.0174532925f)) * radius;
+				OpenTK.Vector3 v = OpenTK.Vector3.TransformNormal(OpenTK.Vector3.UnitZ, OpenTK.Matrix4.CreateRotationY((360f / segments * i) * Calc.Rad)) * radius;
 				verts[i] = new Vector(v.X, v.Y, v.Z);
 			}
 
