@@ -17,7 +17,7 @@ namespace Bullet.sys
 		/// <summary>
 		/// The smallest positive float value.
 		/// </summary>
-		public const float E = 1.4E-45f;
+		public const float Epsilon = float.Epsilon;
 		/// <summary>
 		/// Converts a degree value to radians.
 		/// </summary>
@@ -293,9 +293,9 @@ namespace Bullet.sys
 		private static bool Equal(float a, float b)
 		{
 			float sub = a - b;
-			// With E at the smallest denormal, this is true only when the values are identical or
-			// differ by one denormal step.
-			return -E <= sub && sub <= E;
+			// With Epsilon at the smallest denormal, this is true only when the values are identical
+			// or differ by one denormal step.
+			return -Epsilon <= sub && sub <= Epsilon;
 		}
 
 		/// <summary>
@@ -393,9 +393,9 @@ namespace Bullet.sys
 		/// <returns>Returns whether or not the two vectors are within epsilon distance</returns>
 		public static bool EpsilonDistance(Vector v, Vector n)
 		{
-			// Compares the squared length against E itself, not E squared; in practice this means
-			// an exact match.
-			if ((v - n).LengthSquared < E)
+			// Compares the squared length against Epsilon itself, not Epsilon squared; in practice
+			// this means an exact match.
+			if ((v - n).LengthSquared < Epsilon)
 				return true;
 			return false;
 		}
