@@ -66,10 +66,7 @@ namespace Bullet
             get
             {
                 if (Parent == null)
-                {
-                    Matrix m = Transform;
-                    return Calc.Transform(Vector.Zero, m);
-                }
+                    return Calc.Transform(Vector.Zero, Transform);
                 else
                     return Calc.Transform(Vector.Zero, Transform);
             }

@@ -85,9 +85,7 @@ namespace Bullet
       Delta = (float)(dDelta);
       swLast = Now;
 
-      long ticks = GetTickCount();
-
-      lastTicks = ticks;
+      lastTicks = GetTickCount();
       // Adds up the capped step, so after stalls Total runs behind wall-clock time.
       Total += (float)(dDelta);
     }
@@ -99,10 +97,8 @@ namespace Bullet
 
     public static float StopWatch()
     {
-      long test = GetTickCount();
       // Returns seconds, not milliseconds: 1500 ticks between start and stop gives 1.5.
-      double miliseconds = (test - watchTime) / 1000.0;
-      return (float)miliseconds;
+      return (float)((GetTickCount() - watchTime) / 1000.0);
     }
   }
 }

@@ -60,7 +60,6 @@ namespace Bullet.gfx
 
             LightPosition1 = new Vector(-2, 1, 5);
             LightPosition2 = new Vector(0, -2, 0);
-            float delta = Calc.Sin(Time.Total)*3;
             
             // Both lights are transformed by the camera every update, so they follow the view
             // rather than staying fixed in the world.

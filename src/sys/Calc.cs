@@ -59,8 +59,7 @@ namespace Bullet.sys
 		{
 			// Projects the world matrix's origin, which gives the screen position of the object's
 			// translation.
-			Vector v = Project(Vector.Zero, world);
-			return new Vector(v.X, v.Y, v.Z);
+			return Project(Vector.Zero, world);
 		}
 
 		/// <summary>
@@ -551,7 +550,7 @@ namespace Bullet.sys
 
 			// Inverse determinant of the UV edge matrix. Degenerate UVs, where the determinant is
 			// 0, give infinity and a NaN tangent.
-			float k = 1f / (float)((t10u * t20v) - (t20u * t10v));
+			float k = 1f / ((t10u * t20v) - (t20u * t10v));
 
 			Vector vdirection = new Vector((t20v * v10x - t10v * v20x) * k, (t20v * v10y - t10v * v20y) * k, (t20v * v10z - t10v * v20z) * k);
 

@@ -94,14 +94,13 @@ namespace Bullet.sys
 			int tile_v = index % 16;
 			const float sixteenth = 1f / 16;
 
-			Vector2[] c1 = new Vector2[]
+			return new Vector2[]
 			{
 				new Vector2(tile_u * sixteenth, tile_v * sixteenth),
 				new Vector2(tile_u * sixteenth + sixteenth, tile_v * sixteenth),
 				new Vector2(tile_u * sixteenth + sixteenth, tile_v * sixteenth + sixteenth),
 				new Vector2(tile_u * sixteenth, tile_v * sixteenth + sixteenth)
 			};
-			return c1;
 		}
 
 		#endregion

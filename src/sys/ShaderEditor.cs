@@ -81,7 +81,7 @@ namespace Bullet.sys
         private Caret caret = new Caret();
 
         public ShaderEditor(string text, string file)
-            : base((GameObject)null)
+            : base(null)
         {
             // Blank lines are dropped by RemoveEmptyEntries; blank text still gives the caret one
             // empty line to stand on.

@@ -30,10 +30,6 @@ namespace Bullet.sys
 			{
 				obj = (T)serializer.Deserialize(xmlReader);
 			}
-			catch
-			{
-				throw;
-			}
 			finally
 			{
 				xmlReader.Close();

@@ -18,7 +18,7 @@ namespace Bullet.ui
 			TitleBar.Width  = Width;
 			TitleBar.Height = 16;
 			TitleBar.Color  = Colors.Red;
-			TitleBar.Position = new Vector2(0, 0).Xy;
+			TitleBar.Position = Vector.Zero;
 			TitleBar.Name = "Titlebar";
 			TitleBar.Border = false;
 
